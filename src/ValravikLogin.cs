@@ -33,8 +33,21 @@ namespace BackupDownloader
             return result;
         }
 
+        /// <summary>
+        /// Signs every cached account out of the client app, so that the next SigninWithOffice
+        /// asks again; nothing to do before a client app has been made.
+        /// </summary>
         public async Task Logout()
         {
+            if (Common.PublicClientApp == null)
+            {
+                return;
+            }
+
+            foreach (var account in await Common.PublicClientApp.GetAccountsAsync())
+            {
+                await Common.PublicClientApp.RemoveAsync(account);
+            }
         }
 
         /// <summary>
