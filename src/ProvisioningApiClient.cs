@@ -31,7 +31,7 @@ namespace BackupDownloader
 
             // Configuration Manager is not playing nice with .NET Framework need to
             // wory around to the extnesions AddAzureAppConfiguration does not present issues
-            var cteadentyla = StaticHelpers.DecryptString(Common.AESKey, Properties.Settings.Default.Config1);
+            var credentials = StaticHelpers.DecryptString(Common.AESKey, Properties.Settings.Default.Config1);
             var connectionString = StaticHelpers.DecryptString(Common.AESKey, Properties.Settings.Default.Config3);
             var builder = new ConfigurationBuilder();
             builder.AddAzureAppConfiguration(connectionString);
