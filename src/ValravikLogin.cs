@@ -24,13 +24,11 @@ namespace BackupDownloader
         public async Task<AuthenticationResult> SigninWithOffice()
         {
             var clientId = await GetClientId();
-            var PublicClientApp = GetClientApp(clientId);
+            var publicClientApp = GetClientApp(clientId);
             var scopes = new List<string>();
             scopes.Add($"api://{clientId}/access_as_user");
             // Opens an interactive sign-in window; throws if the user cancels.
-            var result = await PublicClientApp.AcquireTokenInteractive(scopes).ExecuteAsync();
-
-            return result;
+            return await publicClientApp.AcquireTokenInteractive(scopes).ExecuteAsync();
         }
 
         /// <summary>
@@ -160,9 +158,7 @@ namespace BackupDownloader
                         if (response.IsSuccessStatusCode)
                         {
                             var asString = await response.Content.ReadAsStringAsync();
-                            var loginResponse = JsonConvert.DeserializeObject<O365LoginResponse>(asString);
-
-                            return loginResponse;
+                            return JsonConvert.DeserializeObject<O365LoginResponse>(asString);
                         }
                     }
                 }
